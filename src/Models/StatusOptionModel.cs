@@ -1,0 +1,7 @@
+namespace BraveTo.Models
+{
+    public class StatusOptionModel
+    {
+        public string? name { get; set; }
+    }
+}
