@@ -8,7 +8,7 @@ public class BusLocationsTests : PageTest
 {
     private async Task<IRenderedComponent<BusLocations>> RenderWithBus12()
     {
-        await Post("api/UpdateStudentStatus", new StudentStatusNoteModel { incidentId = 1, studentId = 1001, studentStatus = "Evacuated", bus = "12", username = "Amy" });
+        await CheckInAna();
         var page = Render<BusLocations>();
         Loaded(page);
         return page;

@@ -7,9 +7,6 @@ namespace BraveTo.Tests;
 
 public class StatusTests : PageTest
 {
-    private Task CheckInAna() =>
-        Post("api/UpdateStudentStatus", new StudentStatusNoteModel { incidentId = 1, studentId = 1001, studentStatus = "Evacuated", bus = "12", username = "Amy" });
-
     private IRenderedComponent<Status> RenderLoaded()
     {
         SignIn();
