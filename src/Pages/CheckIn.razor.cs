@@ -10,6 +10,7 @@ using System.Net.NetworkInformation;
 using System.Text;
 using System.Text.Json;
 using Telerik.Blazor.Components;
+using Telerik.DataSource.Extensions;
 using Telerik.SvgIcons;
 
 namespace BraveTo.Pages
@@ -71,13 +72,17 @@ namespace BraveTo.Pages
 
         private async Task GetRemoteData(ComboBoxReadEventArgs args)
         {
-            // The full student list is fetched on each read; filtering and paging are left to the
-            // combo box.
-            var response = await ApiService.GetResourceAsync("api/GetStudents");
-            students = JsonSerializer.Deserialize<List<StudentModel>>(response);
-            
-            args.Data = students;
-            args.Total = students.Count;
+            // The student list is fetched on the first read only; each read then gets the students
+            // that match the typed filter, one page of them.
+            if (students.Count == 0)
+            {
+                var response = await ApiService.GetResourceAsync("api/GetStudents");
+                students = JsonSerializer.Deserialize<List<StudentModel>>(response);
+            }
+
+            var result = students.ToDataSourceResult(args.Request);
+            args.Data = result.Data;
+            args.Total = result.Total;
         }
 
         private async Task GetActiveEmergencies()
@@ -265,20 +270,27 @@ namespace BraveTo.Pages
             // The loader overlay covers the grid while the delete and refresh run.
             isLoading = true;
 
-            StudentCheckedInModel student = args.Item as StudentCheckedInModel;
-            
-            if(student != null)
+            try
             {
-                var id = student.noteId;
+                StudentCheckedInModel student = args.Item as StudentCheckedInModel;
+            
+                if(student != null)
+                {
+                    var id = student.noteId;
 
-                // Entries are deleted by note id, not student id, so one check-in record is
-                // removed.
-                await ApiService.DeleteResourceAsync($"api/DeleteReunificationEntry?noteId={id}");
-                await GetStudentsByCheckIn();
+                    // Entries are deleted by note id, not student id, so one check-in record is
+                    // removed.
+                    await ApiService.DeleteResourceAsync($"api/DeleteReunificationEntry?noteId={id}");
+                    await GetStudentsByCheckIn();
+                }
             }
-
-
-            isLoading = false;
+            finally
+            {
+                // Also when a request fails, so the loader does not stay over the grid; a failed
+                // handler is not re-rendered by Blazor, so the render is asked for here.
+                isLoading = false;
+                StateHasChanged();
+            }
         }
 
         public void Dispose()

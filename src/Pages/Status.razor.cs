@@ -220,9 +220,9 @@ namespace BraveTo.Pages
                 return;
             }
 
-            // A "Reunification" status must carry a pickup person. The literal has to match the
-            // status option name exactly, because the radio group stores option names as values.
-            if (_selectedRow.studentStatus == "Reunification" && string.IsNullOrWhiteSpace(_selectedParent))
+            // A status changed to Reunification in this edit must carry a pickup person. The parent
+            // dropdown is shown only then, so a note for a student already reunified is saved.
+            if (_showParentDropDown && string.IsNullOrWhiteSpace(_selectedParent))
             {
                 ShowNotification("Please select a parent.");
             }
@@ -322,7 +322,7 @@ namespace BraveTo.Pages
         {
             // The value compared here is the dropdown's value field for the appended "Other"
             // entry.
-            if (_selectedParent.Trim() == "Other")
+            if (_selectedParent?.Trim() == "Other")
             {
                 _otherParent = true;
             }

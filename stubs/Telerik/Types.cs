@@ -16,6 +16,42 @@ namespace Telerik.Blazor
 namespace Telerik.DataSource
 {
     public enum FilterOperator { Contains }
+
+    public class FilterDescriptor
+    {
+        public string Member { get; set; }
+        public object Value { get; set; }
+    }
+
+    public class DataSourceRequest
+    {
+        public List<FilterDescriptor> Filters { get; set; } = new();
+        public int PageSize { get; set; }
+    }
+
+    public class DataSourceResult
+    {
+        public IEnumerable Data { get; set; }
+        public int Total { get; set; }
+    }
+}
+
+namespace Telerik.DataSource.Extensions
+{
+    using Telerik.Blazor.Components;
+
+    public static class QueryableExtensions
+    {
+        // Keeps the items whose Member contains each filter's text, counts them, then returns the
+        // first page.
+        public static DataSourceResult ToDataSourceResult(this IEnumerable source, DataSourceRequest request)
+        {
+            var items = source.Cast<object>()
+                .Where(item => request.Filters.All(filter => Fields.Contains(item, filter.Member, filter.Value?.ToString())))
+                .ToList();
+            return new DataSourceResult { Total = items.Count, Data = items.Take(request.PageSize).ToList() };
+        }
+    }
 }
 
 namespace Telerik.SvgIcons
@@ -36,6 +72,7 @@ namespace Telerik.Blazor.Components
 
     public class ComboBoxReadEventArgs
     {
+        public Telerik.DataSource.DataSourceRequest Request { get; set; }
         public IEnumerable Data { get; set; }
         public int Total { get; set; }
     }

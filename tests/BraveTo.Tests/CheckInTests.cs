@@ -15,6 +15,7 @@ public class CheckInTests : PageTest
         await page.Find("select").ChangeAsync("0");
         await page.Find("input.form-control").ChangeAsync("12");
         await page.Find("input[placeholder='Add Student...']").InputAsync("lee");
+        Assert.Equal(new[] { "Lee, Ana", "Leeds, Hana" }, page.FindAll("li").Select(item => item.TextContent));
         await page.Find("li").ClickAsync(new());
         Assert.Contains("Bus/Location: 12 (Checked in: 1)", page.Markup);
         return page;

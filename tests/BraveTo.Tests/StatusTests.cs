@@ -66,6 +66,8 @@ public class StatusTests : PageTest
         await Choose(page, "Reunification");
         Assert.Equal(new[] { "Select parent...", "Maria Lee", "John Lee", "Other " }, page.FindAll("[role=dialog] option").Select(option => option.TextContent));
 
+        await page.Find("[role=dialog] select").ChangeAsync("0");
+        await page.Find("[role=dialog] select").ChangeAsync("-1");
         await Save(page);
         Assert.Contains("Please select a parent.", page.Markup);
 
@@ -76,5 +78,10 @@ public class StatusTests : PageTest
         await page.Find("input[placeholder='Enter name of person picking up student']").ChangeAsync("Aunt Sue");
         await Save(page);
         Assert.Contains("Picked up by: Aunt Sue", page.Find("tbody td").TextContent);
+
+        await page.Find("tbody td").ClickAsync(new());
+        await page.Find("[role=dialog] textarea").ChangeAsync("Left by car");
+        await Save(page);
+        Assert.Empty(page.FindAll("[role=dialog]"));
     }
 }
