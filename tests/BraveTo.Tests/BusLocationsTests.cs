@@ -8,7 +8,7 @@ public class BusLocationsTests : PageTest
 {
     private async Task<IRenderedComponent<BusLocations>> RenderWithBus12()
     {
-        await CheckInAna();
+        await PostCheckInOfAna();
         var page = Render<BusLocations>();
         Loaded(page);
         return page;

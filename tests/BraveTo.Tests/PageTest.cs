@@ -37,7 +37,7 @@ public abstract class PageTest : BunitContext
     protected Task Post(string path, object body) => ApiService.CreateResourceAsync(path, JsonContent.Create(body));
 
     // Ana Lee checked in on bus 12 of the Fire incident, as the check-in page sends it.
-    protected Task CheckInAna() =>
+    protected Task PostCheckInOfAna() =>
         Post("api/UpdateStudentStatus", new BraveTo.Models.StudentStatusNoteModel { incidentId = 1, studentId = 1001, studentStatus = "Evacuated", bus = "12", username = "Amy" });
 
     protected override void Dispose(bool disposing)

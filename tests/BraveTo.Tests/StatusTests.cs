@@ -23,7 +23,7 @@ public class StatusTests : PageTest
     [Fact]
     public async Task The_board_shows_each_student_with_the_latest_status_and_filters()
     {
-        await CheckInAna();
+        await PostCheckInOfAna();
         await ApiService.UpdateResourceAsync("api/EditBusDestination", JsonContent.Create(new BusInfoModel { busId = 1, destination = "City Hall" }));
         await Post("api/UpdateStudentStatus", new StudentStatusNoteModel { studentId = 1001, studentStatus = "Reunification", pickupPerson = "Maria Lee", username = "Amy" });
         var page = RenderLoaded();
@@ -43,7 +43,7 @@ public class StatusTests : PageTest
     [Fact]
     public async Task Save_records_the_chosen_status_and_note()
     {
-        await CheckInAna();
+        await PostCheckInOfAna();
         var page = RenderLoaded();
         await page.Find("tbody td").ClickAsync(new());
         Assert.Contains("Bus # or Location: 12", page.Find("[role=dialog]").TextContent);
