@@ -50,7 +50,7 @@ namespace BraveTo.Pages
             builder.AddComponentParameter(5, "OverlayThemeColor", "light");
             builder.AddComponentParameter(6, "Visible", isLoading);
             // With no Text, only the Template content below is shown in the loader.
-            builder.AddComponentParameter(7, "Text", (string)null);
+            builder.AddComponentParameter(7, "Text", null);
             builder.AddAttribute(8, "Template", (RenderFragment)(loaderBuilder =>
             {
                 loaderBuilder.AddMarkupContent(9, "<h1>Loading...</h1>\r\n        ");

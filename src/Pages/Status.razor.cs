@@ -190,7 +190,7 @@ namespace BraveTo.Pages
         private string GetConditionalCellStyle(StudentStatusInfoModel rowData)
         {
             if (rowData.statusColor != null)
-                return "background-color: " + rowData.statusColor + "; color: " + rowData.statusTextColor + "";
+                return "background-color: " + rowData.statusColor + "; color: " + rowData.statusTextColor;
             return string.Empty;
         }
 
@@ -401,7 +401,7 @@ namespace BraveTo.Pages
                     columns.AddAttribute(1, "Field", "FullNameWithID");
                     columns.AddAttribute(2, "Title", "Student Status");
                     columns.AddAttribute(3, "Filterable", true);
-                    columns.AddAttribute(4, "DefaultFilterOperator", (FilterOperator?)FilterOperator.Contains);
+                    columns.AddAttribute(4, "DefaultFilterOperator", FilterOperator.Contains);
                     columns.AddAttribute(5, "ShowFilterCellButtons", false);
                     columns.CloseComponent();
                 }));
