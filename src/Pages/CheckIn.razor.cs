@@ -276,11 +276,9 @@ namespace BraveTo.Pages
             
                 if(student != null)
                 {
-                    var id = student.noteId;
-
                     // Entries are deleted by note id, not student id, so one check-in record is
                     // removed.
-                    await ApiService.DeleteResourceAsync($"api/DeleteReunificationEntry?noteId={id}");
+                    await ApiService.DeleteResourceAsync($"api/DeleteReunificationEntry?noteId={student.noteId}");
                     await GetStudentsByCheckIn();
                 }
             }
